@@ -1,0 +1,7 @@
+namespace Coruja.Model
+{
+    public class UsuarioModel
+    {
+        public string Login { get; set; }
+    }
+}

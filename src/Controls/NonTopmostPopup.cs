@@ -1,0 +1,33 @@
+using System;
+using System.Runtime.InteropServices;
+using System.Windows;
+using System.Windows.Controls.Primitives;
+using System.Windows.Interop;
+
+namespace Coletor.Controls
+{
+    /// <summary>
+    /// A Popup that stays above its own window only, not above other programs' windows as a WPF
+    /// Popup does: once open, its window is taken out of the topmost band.
+    /// </summary>
+    public class NonTopmostPopup : Popup
+    {
+        private static readonly IntPtr HWND_NOTOPMOST = new IntPtr(-2);
+        private const uint SWP_NOSIZE = 0x0001;
+        private const uint SWP_NOMOVE = 0x0002;
+        private const uint SWP_NOACTIVATE = 0x0010;
+
+        [DllImport("user32.dll")]
+        private static extern bool SetWindowPos(IntPtr hWnd, IntPtr hWndInsertAfter, int x, int y, int cx, int cy, uint flags);
+
+        protected override void OnOpened(EventArgs e)
+        {
+            base.OnOpened(e);
+            var source = PresentationSource.FromVisual(Child) as HwndSource;
+            if (source != null)
+            {
+                SetWindowPos(source.Handle, HWND_NOTOPMOST, 0, 0, 0, 0, SWP_NOSIZE | SWP_NOMOVE | SWP_NOACTIVATE);
+            }
+        }
+    }
+}
