@@ -874,6 +874,8 @@ namespace Coletor.MV
                                 showDialog = ecv.ShowDialog();
                                 if (ecv.viewModel.Cleaned && ecv.viewModel.ProdutoModelSelected != null)
                                 {
+                                    // Read before the loops below clear it on the selected line too.
+                                    var enderecoLimpo = ecv.viewModel.ProdutoModelSelected.Endereco;
                                     if (ecv.viewModel.Tipo == REFERENCIA)
                                     {
                                         foreach (var item in Itens.Where(c => c.Codigo == ecv.viewModel.ProdutoModelSelected.Codigo))
@@ -890,7 +892,7 @@ namespace Coletor.MV
                                             _item.Endereco = null;
                                         }
                                     }
-                                    return ecv.viewModel.ProdutoModelSelected.Endereco;
+                                    return enderecoLimpo;
                                 }
                                 return null;
                             }

@@ -2,11 +2,8 @@ using Coletor.Controls;
 using Coletor.LocalData;
 using Coletor.View;
 using Coruja.Model;
-using Coruja.Model.Json;
 using Proxy;
 using Utility.Comunication;
-using Utility.File.Log;
-using Utility.Network;
 using Utility.Sound;
 using System;
 using System.Linq;
@@ -480,9 +477,12 @@ namespace Coletor.View
 
 		public void openPopUp()
         {
+            viewModel.Executing = true;
+            popUp.IsOpen = true;
         }
         public void closePopUp()
         {
+            popUp.IsOpen = false;
         }
         public void setExecuting()
         {
