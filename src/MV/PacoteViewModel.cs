@@ -275,13 +275,15 @@ namespace Coletor.MV
                     EnderecoConfig = respEndConfig.Result;
                 }
                 // A local package is resumed only when it also has at least one saved item. A
-                // local header with no items falls through to neither branch, so nothing is loaded
-                // and IsSelected stays true.
+                // local header with no items is dropped, and the order is fetched as if there were
+                // no local copy.
+                bool retomado = false;
                 if (respPacote.Result != null && respPacote.Result.Id > 0)
                 {
                     var respLI = pacoteLocal.GetPacoteAbertoItens(new PacoteItemLocalModel() { PacoteId = respPacote.Result.Id, NF_Saida = respPacote.Result.NFSaida });
                     if (respLI.Result != null && respLI.Result.Count > 0)
                     {
+                        retomado = true;
                         var _pct = respPacote.Result;
                         Pacote = new PedidoModel();
                         Pacote.Caixa = _pct.Caixa;
@@ -326,8 +328,12 @@ namespace Coletor.MV
                             var list = ItensBipado;
                         }));
                     }
+                    else
+                    {
+                        pacoteLocal.ApagarPacoteAberto(respPacote.Result);
+                    }
                 }
-                else
+                if (!retomado)
                 {
                     // Kept so a failed lookup can restore the type; on success the type is reset
                     // to 0 below.

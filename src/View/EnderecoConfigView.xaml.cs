@@ -31,7 +31,7 @@ namespace Coletor.View
             // On failure, every exception description is shown, one per line.
             var result = this.viewModel.Salvar();
             if (result.Result) { MessageBox.Show("Salvo com sucesso.", "Sucesso", MessageBoxButton.OK, MessageBoxImage.Information); }
-            else { MessageBox.Show(string.Join(System.Environment.NewLine, result.Exceptions.Select(c => c.Description).ToList()), "Erro", MessageBoxButton.OK, MessageBoxImage.Information); }
+            else { MessageBox.Show(string.Join(System.Environment.NewLine, result.Exceptions.Select(c => c.Description).ToList()), "Erro", MessageBoxButton.OK, MessageBoxImage.Error); }
         }
         #endregion
     }

@@ -159,7 +159,12 @@ namespace Coletor.View
 			System.Windows.Threading.Dispatcher d = System.Windows.Threading.Dispatcher.CurrentDispatcher;
 			Action function = () => 
 			{
-				FinalizarConferencia(d);
+				// A failed save shows its errors and stops here, so the box is neither validated
+				// nor cleared.
+				if (!FinalizarConferencia(d))
+				{
+					return;
+				}
 				d.Invoke(new Action(() => 
 				{
 					Win.AssincronoMetodoSemLoad(openPopUp, () =>
@@ -194,9 +199,18 @@ namespace Coletor.View
 			}));
 		}
 
-		private void FinalizarConferencia(System.Windows.Threading.Dispatcher dispatcher)
+		private bool FinalizarConferencia(System.Windows.Threading.Dispatcher dispatcher)
 		{
-			viewModel.Salvar();
+			MessageResponse<bool> resp = viewModel.Salvar();
+			if (resp.HasErrors())
+			{
+				dispatcher.Invoke(new Action(() =>
+				{
+					closePopUp();
+					MessageBox.Show(string.Join(Environment.NewLine, resp.Exceptions.Select(c => c.Description).ToList()), "Erro");
+				}));
+			}
+			return !resp.HasErrors();
 		}
 
         public void AtualizarPacoteAssincrono()
@@ -281,7 +295,9 @@ namespace Coletor.View
             {
                 dgItens.SelectedItem = selectedProduto;
                 var row = (DataGridRow)dgItens.ItemContainerGenerator.ContainerFromIndex(dgItens.SelectedIndex);
-                row.Background = System.Windows.Media.Brushes.White;
+                // A row scrolled out of view has no container; it is painted again when it loads.
+                if (row != null)
+                    row.Background = System.Windows.Media.Brushes.White;
                 dgItens.SelectedIndex = -1;
             }
             // The lookup runs before AtualizarItens changes the counts, so it only finds an item
@@ -325,7 +341,8 @@ namespace Coletor.View
                 dgItens.SelectedItem = selectedProduto;
                 dgItens.ScrollIntoView(selectedProduto);
                 var row = (DataGridRow)dgItens.ItemContainerGenerator.ContainerFromIndex(dgItens.SelectedIndex);
-                row.Background = System.Windows.Media.Brushes.Red;
+                if (row != null)
+                    row.Background = System.Windows.Media.Brushes.Red;
                 dgItens.SelectedIndex = -1;
             }
         }
@@ -460,9 +477,8 @@ namespace Coletor.View
 			
 			if (viewModel.Pacote.Itens != null)
 			{
-				// Every item's Caixa and Pedido are joined, for example boxes "A" and "B" become
-				// "A, B". The previous Caixa value of Pacote is overwritten.
-				viewModel.Pacote.Caixa = string.Join(", ", viewModel.Pacote.Itens.Select(c => c.Caixa).ToList());
+				// Every item's Pedido is joined, for example orders "A" and "B" become "A, B". Caixa
+				// stays the box being checked, which a later save and its messages use.
 				viewModel.Pacote.Pedidos = string.Join(", ", viewModel.Pacote.Itens.Select(c => c.Pedido).ToList());
 			}
 			

@@ -183,11 +183,12 @@ namespace Coletor.View
                 // The row container is found by selecting the item and reading SelectedIndex;
                 // SelectedIndex is reset to -1 afterwards so the selection does not stay visible.
                 DataGridRow r = (DataGridRow)dgItensValidacao.ItemContainerGenerator.ContainerFromIndex(dgItensValidacao.SelectedIndex);
-                if (itemSel.QtdeRestante == 0)
+                // A row scrolled out of view has no container, so it is left as it is.
+                if (r != null && itemSel.QtdeRestante == 0)
                 {
                     r.Background = Brushes.GreenYellow;
                 }
-                else
+                else if (r != null)
                 {
                     r.Background = Brushes.Transparent;
                 }
@@ -225,11 +226,11 @@ namespace Coletor.View
                 // ScrollIntoView comes first because ContainerFromIndex returns null for rows that
                 // have not been realised on screen.
                 DataGridRow r = (DataGridRow)dgItensValidacao.ItemContainerGenerator.ContainerFromIndex(dgItensValidacao.SelectedIndex);
-                if (itemValido == 1)
+                if (r != null && itemValido == 1)
                 {
                     r.Background = Brushes.Red;
                 }
-                else
+                else if (r != null)
                 {
                     r.Background = Brushes.Yellow;
                 }
@@ -241,7 +242,8 @@ namespace Coletor.View
                 dgItensValidacao.SelectedItem = itemDeletado;
                 dgItensValidacao.ScrollIntoView(itemDeletado);
                 DataGridRow r = (DataGridRow)dgItensValidacao.ItemContainerGenerator.ContainerFromIndex(dgItensValidacao.SelectedIndex);
-                r.Background = Brushes.Red;
+                if (r != null)
+                    r.Background = Brushes.Red;
                 dgItensValidacao.SelectedIndex = -1;
             }
         }

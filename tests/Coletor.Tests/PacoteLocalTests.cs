@@ -10,6 +10,7 @@ namespace Coletor.Tests
     /// <summary>
     /// The local store as PacoteViewModel uses it; every test starts from an empty store.
     /// </summary>
+    [Collection("PacoteLocal.xml")]
     public class PacoteLocalTests
     {
         private static readonly string Arquivo = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "PacoteLocal.xml");
