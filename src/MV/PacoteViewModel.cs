@@ -21,7 +21,7 @@ namespace Coletor.MV
     /// </summary>
     public class PacoteViewModel : ViewModelBase
     {
-        #region Contantes
+        #region Constantes
 
         /// <summary>
         /// Values compared against EnderecoConfig.TipoId: slots are shared per product code when it
@@ -30,7 +30,7 @@ namespace Coletor.MV
         private const int REFERENCIA = 1;
         private const int SKU = 2;
 
-        #endregion Contantes
+        #endregion Constantes
 
         #region Variaveis
 
@@ -325,7 +325,6 @@ namespace Coletor.MV
                             // Totals are recalculated after rebuilding, so QtdeBipado and
                             // ValorBipado match the restored QtdeValidado values.
                             AtualizarTotaisBipados();
-                            var list = ItensBipado;
                         }));
                     }
                     else
@@ -468,7 +467,6 @@ namespace Coletor.MV
         /// </summary>
         public int AtualizarItens(System.Windows.Window window = null)
         {
-            List<ProdutoModel> listaProd = new List<ProdutoModel>();
             bool existeProdutoBipado = false;
             bool bipou = false;
             var existeSelected = Itens.Where(c=>c.IsSelected).FirstOrDefault();
@@ -485,9 +483,8 @@ namespace Coletor.MV
             {
                 // Both sides are trimmed. Only the first matching line is counted, even when
                 // several lines share the barcode, because of the break below.
-                foreach (var item in Itens.Where(c => c.CodigoBarra.Trim() == CodigoBarra.Trim()))
+                foreach (var prod in Itens.Where(c => c.CodigoBarra.Trim() == CodigoBarra.Trim()))
                 {
-                    var prod = item;
                     if (!bipou)
                     {
                         int qtdeProducao = 1;
@@ -566,8 +563,8 @@ namespace Coletor.MV
                         prodMod.ItemImpressao = "----";
                         prodMod.NFSaida = Pacote.NFSaida;
                         prodMod.Pedido = "";
-                        prodMod.Peso = new decimal(0);
-                        prodMod.Preco = new decimal(0);
+                        prodMod.Peso = 0m;
+                        prodMod.Preco = 0m;
                         prodMod.Qtde = 0;
                         prodMod.QtdeEmbalagem = 1;
                         prodMod.Tamanho = "";
@@ -627,8 +624,7 @@ namespace Coletor.MV
             AtualizarTotaisBipados();
             // The third case means nothing was scanned: 0 when counted, 1 when a product matched
             // without counting, 2 otherwise.
-            var _resp = bipou ? 0 : existeProdutoBipado ? 1 : 2;
-            return _resp;
+            return bipou ? 0 : existeProdutoBipado ? 1 : 2;
         }
 
         /// <summary>
@@ -651,9 +647,8 @@ namespace Coletor.MV
             {
                 existeErro.IsErro = false;
             }
-            foreach (var item in Itens)
+            foreach (var prod in Itens)
             {
-                var prod = item;
                 if (prod.CodigoBarra.Trim() == CodigoBarra && !bipou)
                 {
                     int qtdeProducao = 1;
@@ -708,14 +703,12 @@ namespace Coletor.MV
             }
             // The collection is rebuilt with the same objects in the same order.
             Itens.Clear();
-            foreach (var item in listaProd)
+            foreach (var prod in listaProd)
             {
-                var prod = item;
                 Itens.Add(prod);
             }
             AtualizarTotaisBipados();
-            var _resp = bipou ? 0 : existeProdutoBipado ? 1 : 2;
-            return _resp;
+            return bipou ? 0 : existeProdutoBipado ? 1 : 2;
         }
 
         /// <summary>
@@ -742,15 +735,15 @@ namespace Coletor.MV
             else
             {
                 QtdeBipado = 0;
-                ValorBipado = new decimal(0);
+                ValorBipado = 0m;
                 if (Pacote != null)
                 {
                     Pacote.Qtde = 0;
-                    Pacote.Valor = new decimal(0);
+                    Pacote.Valor = 0m;
                     Pacote.QtdeExcesso = 0;
-                    Pacote.ValorExcesso = new decimal(0);
+                    Pacote.ValorExcesso = 0m;
                     Pacote.QtdeFalta = 0;
-                    Pacote.ValorFalta = new decimal(0);
+                    Pacote.ValorFalta = 0m;
                 }
             }
         }
@@ -773,7 +766,7 @@ namespace Coletor.MV
                 IsSelected = false;
                 CodigoBarra = "";
                 QtdeBipado = 0;
-                ValorBipado = new decimal(0);
+                ValorBipado = 0m;
             }));
         }
 
@@ -826,17 +819,17 @@ namespace Coletor.MV
         /// starting at 1. Returns "0000" when slotting is off (QtdeEnd 0 or less), and null when
         /// there are no items.
         /// </summary>
-        public string getEndereco(ProdutoModel param, System.Windows.Window window = null)
+        public string getEndereco(ProdutoModel produto, System.Windows.Window window = null)
         {
             if (this.EnderecoConfig.QtdeEnd > 0)
             {
-                if (param.Endereco == null)
+                if (produto.Endereco == null)
                 {
                     if (Itens != null && Itens.Count > 0)
                     {
                         if (EnderecoConfig.TipoId == REFERENCIA)
                         {
-                            var enderecoSearch = ItensBipado.Where(c => (c.Endereco != null) && (c.Codigo == param.Codigo)).FirstOrDefault();
+                            var enderecoSearch = ItensBipado.Where(c => (c.Endereco != null) && (c.Codigo == produto.Codigo)).FirstOrDefault();
                             if (enderecoSearch != null)
                             {
                                 return enderecoSearch.Endereco;
@@ -844,7 +837,7 @@ namespace Coletor.MV
                         }
                         else if (EnderecoConfig.TipoId == SKU)
                         {
-                            var enderecoSearch = ItensBipado.Where(c => c.Endereco != null && (c.CodigoBarra.Trim() == param.CodigoBarra.Trim())).FirstOrDefault();
+                            var enderecoSearch = ItensBipado.Where(c => c.Endereco != null && (c.CodigoBarra.Trim() == produto.CodigoBarra.Trim())).FirstOrDefault();
                             if (enderecoSearch != null)
                             {
                                 return enderecoSearch.Endereco;
@@ -866,9 +859,7 @@ namespace Coletor.MV
                             }
                             else
                             {
-                                EnderecoCleanView ecv = null;
-                                bool? showDialog;
-                                ecv = new EnderecoCleanView();
+                                var ecv = new EnderecoCleanView();
                                 ecv.Topmost = true;
                                 if (window != null)
                                 {
@@ -877,7 +868,7 @@ namespace Coletor.MV
                                 ecv.viewModel.Itens = this.Itens;
                                 ecv.viewModel.Tipo = EnderecoConfig.TipoId;
                                 ecv.alterDisplayMember();
-                                showDialog = ecv.ShowDialog();
+                                ecv.ShowDialog();
                                 if (ecv.viewModel.Cleaned && ecv.viewModel.ProdutoModelSelected != null)
                                 {
                                     // Read before the loops below clear it on the selected line too.
@@ -886,16 +877,14 @@ namespace Coletor.MV
                                     {
                                         foreach (var item in Itens.Where(c => c.Codigo == ecv.viewModel.ProdutoModelSelected.Codigo))
                                         {
-                                            var _item = item;
-                                            _item.Endereco = null;
+                                            item.Endereco = null;
                                         }
                                     }
                                     else
                                     {
                                         foreach (var item in Itens.Where(c => c.CodigoBarra == ecv.viewModel.ProdutoModelSelected.CodigoBarra))
                                         {
-                                            var _item = item;
-                                            _item.Endereco = null;
+                                            item.Endereco = null;
                                         }
                                     }
                                     return enderecoLimpo;
@@ -913,7 +902,7 @@ namespace Coletor.MV
                 }
                 else
                 {
-                    return param.Endereco;
+                    return produto.Endereco;
                 }
             }
             return "0000";
@@ -957,7 +946,7 @@ namespace Coletor.MV
                 }
             }
         }
-    }
 
-    #endregion Métodos
+        #endregion Métodos
+    }
 }
