@@ -36,11 +36,11 @@ namespace Coletor.View
             if (!_isReportViewerLoaded)
             {
 
-                List<PedidoModel> Pacote = new List<PedidoModel>();
-                Pacote.Add(viewModel.Pacote);
+                List<PedidoModel> pacotes = new List<PedidoModel>();
+                pacotes.Add(viewModel.Pacote);
 
                 // Relatório de pedidos
-                var rds1 = new ReportDataSource("PedidoDS", Pacote);
+                var rds1 = new ReportDataSource("PedidoDS", pacotes);
                 // Lists only the package's items with excess quantity above zero, in their stored
                 // order.
                 var rds2 = new ReportDataSource("PedidoItens", viewModel.Pacote.Itens.Where(c => c.QtdeExcesso > 0).ToList());

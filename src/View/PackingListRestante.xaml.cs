@@ -40,11 +40,11 @@ namespace Coletor.View
             {
 
                 // The report source needs a list, so the single package is wrapped in one.
-                List<PedidoModel> Pacote = new List<PedidoModel>();
-                Pacote.Add(viewModel.Pacote);
+                List<PedidoModel> pacotes = new List<PedidoModel>();
+                pacotes.Add(viewModel.Pacote);
 
                 // Relatório de pedidos
-                var rds1 = new ReportDataSource("PedidoDS", Pacote);
+                var rds1 = new ReportDataSource("PedidoDS", pacotes);
                 // Lists only items with a remaining quantity above zero, ordered by Codigo.
                 var rds2 = new ReportDataSource("PedidoItens", viewModel.Itens.OrderBy(c => c.Codigo).Where(c => c.QtdeRestante > 0).ToList());
                 this.rpvPackingList.LocalReport.DataSources.Add(rds1);

@@ -461,7 +461,6 @@ namespace Coletor.View
 		
 		private void ImprimirFaltante()
 		{
-			Proxy.PacoteClient ex = new Proxy.PacoteClient();
 			// The report reads Pacote.Itens, so the current item list is copied into it before the
 			// window opens.
 			viewModel.Pacote.Itens = viewModel.Itens.ToList();
@@ -472,7 +471,6 @@ namespace Coletor.View
 
 		private void ImprimirFaltante(System.Windows.Threading.Dispatcher dispatcher)
 		{
-			Proxy.PacoteClient ex = new Proxy.PacoteClient();
 			viewModel.Pacote.Itens = viewModel.Itens.ToList();
 			
 			if (viewModel.Pacote.Itens != null)

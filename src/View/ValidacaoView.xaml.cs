@@ -102,10 +102,10 @@ namespace Coletor.View
             if (resp.HasErrors())
             {
                 dispatcher.Invoke(
-                     (System.Action)(() =>
+                     () =>
                      {
                          MessageBox.Show(String.Join(Environment.NewLine, resp.Exceptions.Select(c => c.Description).ToList()), "Erro");
-                     })
+                     }
                      );
             }
 
@@ -162,10 +162,10 @@ namespace Coletor.View
         private void AtualizarGridDispacher(Dispatcher dispacher)
         {
             dispacher.Invoke(
-            (System.Action)(() =>
+            () =>
             {
                 this.AtualizarGrid();
-            })
+            }
             );
 
         }
@@ -238,9 +238,9 @@ namespace Coletor.View
             }
             else if (itemValido == 1)
             {
-                ProdutoModel itemDeletado = viewModel.Itens.Where(c => c.CodigoBarra.Trim() == codigoBarra).FirstOrDefault();
-                dgItensValidacao.SelectedItem = itemDeletado;
-                dgItensValidacao.ScrollIntoView(itemDeletado);
+                ProdutoModel itemCompleto = viewModel.Itens.Where(c => c.CodigoBarra.Trim() == codigoBarra).FirstOrDefault();
+                dgItensValidacao.SelectedItem = itemCompleto;
+                dgItensValidacao.ScrollIntoView(itemCompleto);
                 DataGridRow r = (DataGridRow)dgItensValidacao.ItemContainerGenerator.ContainerFromIndex(dgItensValidacao.SelectedIndex);
                 if (r != null)
                     r.Background = Brushes.Red;
@@ -253,7 +253,6 @@ namespace Coletor.View
         /// </summary>
         private void ImprimirDevolucao(Dispatcher dispatcher)
         {
-            PacoteClient proxy = new PacoteClient();
             // ToList never returns null, so the block below always runs. An empty selection gives
             // empty Caixa and Pedidos strings.
             viewModel.Pacote.Itens = viewModel.Itens.Where(c => c.QtdeRestante > 0).ToList();
@@ -266,12 +265,12 @@ namespace Coletor.View
             // The window is created inside Invoke because WPF windows must be built on the UI
             // thread.
             dispatcher.Invoke(
-               (System.Action)(() =>
+               () =>
                {
-                   PackingListRestante PackingList = new PackingListRestante();
-                   PackingList.viewModel = viewModel;
-                   PackingList.Show();
-               })
+                   PackingListRestante packingList = new PackingListRestante();
+                   packingList.viewModel = viewModel;
+                   packingList.Show();
+               }
                );
 
             
@@ -283,7 +282,6 @@ namespace Coletor.View
         /// </summary>
         private void ImprimirComplementacao(Dispatcher dispatcher)
         {
-            PacoteClient proxy = new PacoteClient();
             viewModel.Pacote.Itens = viewModel.Itens.Where(c => c.QtdeExcesso > 0).ToList();
             if (viewModel.Pacote.Itens != null)
             {
@@ -293,13 +291,13 @@ namespace Coletor.View
             }
             
             dispatcher.Invoke(
-              (System.Action)(() =>
+              () =>
               {
-                  PackingList PackingList = new PackingList();
-                  PackingList.viewModel = viewModel;
-                  PackingList.Show();
+                  PackingList packingList = new PackingList();
+                  packingList.viewModel = viewModel;
+                  packingList.Show();
 
-              })
+              }
               );
 
         }
@@ -321,7 +319,7 @@ namespace Coletor.View
             try
             {
                 PacoteClient proxy = new PacoteClient();
-                viewModel.Pacote.Versao = ConfigurationManager.AppSettings["Version"] != null ? ConfigurationManager.AppSettings["Version"].ToString() : "";
+                viewModel.Pacote.Versao = ConfigurationManager.AppSettings["Version"] != null ? ConfigurationManager.AppSettings["Version"] : "";
 
                 viewModel.Pacote.Usuario = viewModel.UsuarioLogado != null ? viewModel.UsuarioLogado.Login : "";
                 proxy.FinalizarVendasProd(viewModel.Pacote);
